@@ -608,7 +608,7 @@ namespace FTM.Custom
         {
             string fTMFTMInstallPath = string.Empty;
 
-            var fTMSubKey = string.Format(FTMCheckRunOptionsKeyFormatFormat, "Software GarriVik", appVertion);
+            var fTMSubKey = string.Format(FTMCheckRunOptionsKeyFormatFormat, "Software GarriVik", GetAppVersion(appVertion + ".0.0"));
 
             try
             {
