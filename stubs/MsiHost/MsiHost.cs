@@ -22,7 +22,10 @@ namespace FTM.MsiHost
         private static readonly IntPtr _response = Marshal.AllocHGlobal(4 * 2 * IntPtr.Size);
         private static IntPtr _responseString = IntPtr.Zero;
         private static int _nextHandle = SessionHandle + 1;
-        private static Delegate _remoteInvoke;
+        // Kept for as long as actions run; DTF calls back through a pointer to it.
+        private static readonly Delegate _remoteInvoke = Delegate.CreateDelegate(
+            typeof(Session).Assembly.GetType("Microsoft.Deployment.WindowsInstaller.MsiRemoteInvoke"),
+            typeof(MsiHost).GetMethod(nameof(Invoke), BindingFlags.NonPublic | BindingFlags.Static));
 
         public static int Main(string[] args)
         {
@@ -37,10 +40,7 @@ namespace FTM.MsiHost
         public static ActionResult RunAction(string method, string customActionData)
         {
             _properties["CustomActionData"] = customActionData;
-            Assembly dtf = typeof(Session).Assembly;
-            Type invokeType = dtf.GetType("Microsoft.Deployment.WindowsInstaller.MsiRemoteInvoke");
-            _remoteInvoke = Delegate.CreateDelegate(invokeType, typeof(MsiHost).GetMethod(nameof(Invoke), BindingFlags.NonPublic | BindingFlags.Static));
-            MethodInfo proxy = dtf.GetType("Microsoft.Deployment.WindowsInstaller.CustomActionProxy")
+            MethodInfo proxy = typeof(Session).Assembly.GetType("Microsoft.Deployment.WindowsInstaller.CustomActionProxy")
                 .GetMethod("InvokeCustomAction", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static);
             object result = proxy.Invoke(null, new object[]
             {
