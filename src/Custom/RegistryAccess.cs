@@ -94,12 +94,14 @@ namespace FTM.Custom
                 pKey.SetValue("", fileDescription);
 
                 // Icon index 0 of the executable; the path is quoted so it works with spaces.
-                pKey.CreateSubKey("DefaultIcon").SetValue("", "\"" + openWith + "\",0");
+                using (var icon = pKey.CreateSubKey("DefaultIcon"))
+                    icon.SetValue("", "\"" + openWith + "\",0");
                 shell = pKey.CreateSubKey("Shell");
 
-                var command = shell.CreateSubKey("open").CreateSubKey("command");
-                // "%1" is replaced with the path of the file being opened.
-                command.SetValue("", "\"" + openWith + "\" \"%1\"");
+                using (var open = shell.CreateSubKey("open"))
+                using (var command = open.CreateSubKey("command"))
+                    // "%1" is replaced with the path of the file being opened.
+                    command.SetValue("", "\"" + openWith + "\" \"%1\"");
 
                 session?.Log($"Set key for {keyName}");
             }
@@ -134,7 +136,7 @@ namespace FTM.Custom
 
                 //Delete the key instead of trying to change it
                 pKey2 = Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Explorer\FileExts\" + extension, true);
-                pKey2.DeleteSubKey("UserChoice", false);
+                pKey2?.DeleteSubKey("UserChoice", false);
             }
             catch
             {
