@@ -114,7 +114,7 @@ namespace FTM.CustomActions.Tests
             Assert.Null(Registry.CurrentUser.OpenSubKey(string.Format(VersionKey, "23.1")));
             Assert.Equal(ActionResult.Success, MsiHost.MsiHost.RunAction("FTMPRDBinProcessUninstall", "BuildNumber=23.1.0.100"));
         }
-    
+
         [Theory]
         [InlineData("23.1")]
         [InlineData("23.0")]
