@@ -22,7 +22,7 @@ namespace FTM
             new AccosiationInfo
             {
                 Extention = ".ftm",
-                FtmKey = "FTM.File2019",
+                FtmKey = DefaultFtmKeyName,
                 ProgName = "FTM Family File 2019"
             },
             new AccosiationInfo

@@ -5,7 +5,6 @@ using System.Security.Cryptography;
 using System.Text;
 using Microsoft.Deployment.WindowsInstaller;
 using Microsoft.Win32;
-using FTM.Custom;
 
 namespace FTM.Custom
 {
@@ -126,8 +125,6 @@ namespace FTM.Custom
                     string rtpathsubkey = string.Format(AutoPatchSubKey, ftmProductCode);
                 }
 
-                string exePath = setupExePath;
-
 
                 // If the executable is missing or unreadable, appVersionStr stays empty and the
                 // install entry is still written.
@@ -147,7 +144,7 @@ namespace FTM.Custom
 
                 // Any value other than "1" means no opt-in. A missing InstrumentationOptIn value
                 // throws and the action fails.
-                CreateFTMInstallEntry(sourceId, useLanguage, useLanguageUI, setupExePath + AppFileName, exePath, instrumentationOptInStr.Equals("1"), session, appVersion);
+                CreateFTMInstallEntry(sourceId, useLanguage, useLanguageUI, setupExePath + AppFileName, setupExePath, instrumentationOptInStr.Equals("1"), session, appVersion);
 
                 session.Log("Success FTMPRDBinProcess");
                 return ActionResult.Success;
@@ -253,7 +250,7 @@ namespace FTM.Custom
                 fTMLangCodes = GetLangCodeFromRegistryFormated2("Software GarriVik", "23.0.3.0");
             }
 
-            if (string.IsNullOrEmpty(fTMLangCodes) && string.IsNullOrEmpty(fTMLangCodes))
+            if (string.IsNullOrEmpty(fTMLangCodes))
             {
                 fTMLangCodes = GetLangCodeFromRegistryFormated("Software GarriVik");
             }
@@ -453,7 +450,7 @@ namespace FTM.Custom
             try
             {
                 var registry = RegistryAccessHelper.CreateInstance();
-                registry.CreateSubkey(Microsoft.Win32.RegistryHive.CurrentUser, Microsoft.Win32.RegistryView.Registry32, ftmSubKey);
+                registry.CreateSubkey(RegistryHive.CurrentUser, RegistryView.Registry32, ftmSubKey);
                 registry.SetKeyValue(IsRegisteredKey, Convert.ToInt32(fte.IsRegistered), RegistryValueKind.DWord);
                 registry.SetKeyValue(null, Encoding.ASCII.GetBytes(strHash), RegistryValueKind.Binary);
                 registry.SetKeyValue(InstrumentationOptInKey, Convert.ToInt32(fte.InstrumentationOptIn), RegistryValueKind.DWord);
@@ -479,7 +476,7 @@ namespace FTM.Custom
             byte[] hashValue;
             byte[] message = UE.GetBytes(strPlain);
 
-            var SHhashString = new System.Security.Cryptography.SHA512CryptoServiceProvider();
+            var SHhashString = new SHA512CryptoServiceProvider();
             string hex = "";
 
             hashValue = SHhashString.ComputeHash(message);
@@ -497,7 +494,7 @@ namespace FTM.Custom
             byte[] hashValue;
             byte[] message = UE.GetBytes(strPlain);
 
-            var SHhashString = new System.Security.Cryptography.SHA512Managed();
+            var SHhashString = new SHA512Managed();
             string hex = "";
 
             hashValue = SHhashString.ComputeHash(message);
@@ -594,7 +591,7 @@ namespace FTM.Custom
 
         private static bool TryGetExePath(string installPath, out string exePath)
         {
-            exePath = Path.Combine(installPath, "FTM.exe");
+            exePath = Path.Combine(installPath, AppFileName);
 
             return new FileInfo(exePath).Exists;
         }
