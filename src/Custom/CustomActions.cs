@@ -26,7 +26,7 @@ namespace FTM.Custom
         /// {0} is the company key and {1} the version string built by GetAppVersion, for example
         /// "23.1.BETA".
         /// </summary>
-        private static string FTMCheckRunOptionsKeyFormatFormat = @"SOFTWARE\{0}\Family Tree Maker\{1}\Run Options";
+        private static string FTMCheckRunOptionsVersionKeyFormat = @"SOFTWARE\{0}\Family Tree Maker\{1}\Run Options";
 
         private static string AppFileName = "FTM.exe";
 
@@ -165,7 +165,7 @@ namespace FTM.Custom
         {
             string fTMLangCodes = string.Empty;
 
-            fTMLangCodes = GetUILangCodeFromRegistryFormated2("Software GarriVik", appVersion);
+            fTMLangCodes = GetUILangCodeFromVersionKey("Software GarriVik", appVersion);
 
             if (string.IsNullOrEmpty(fTMLangCodes))
             {
@@ -184,11 +184,11 @@ namespace FTM.Custom
         /// Returns an empty string when the key or value is missing, because the resulting null
         /// reference exception is caught.
         /// </summary>
-        private static string GetUILangCodeFromRegistryFormated2(string keyInLocalMachine, string appVersion)
+        private static string GetUILangCodeFromVersionKey(string keyInLocalMachine, string appVersion)
         {
             string fTMLangCodes = string.Empty;
 
-            var fTMSubKey = string.Format(FTMCheckRunOptionsKeyFormatFormat, keyInLocalMachine, GetAppVersion(appVersion));
+            var fTMSubKey = string.Format(FTMCheckRunOptionsVersionKeyFormat, keyInLocalMachine, GetAppVersion(appVersion));
 
             try
             {
@@ -238,16 +238,16 @@ namespace FTM.Custom
         {
             string fTMLangCodes = string.Empty;
 
-            fTMLangCodes = GetLangCodeFromRegistryFormated2("Software GarriVik", appVersion);
+            fTMLangCodes = GetLangCodeFromVersionKey("Software GarriVik", appVersion);
 
             if (string.IsNullOrEmpty(fTMLangCodes))
             {
-                fTMLangCodes = GetLangCodeFromRegistryFormated2("Software GarriVik", "24.0.0.0");
+                fTMLangCodes = GetLangCodeFromVersionKey("Software GarriVik", "24.0.0.0");
             }
 
             if (string.IsNullOrEmpty(fTMLangCodes))
             {
-                fTMLangCodes = GetLangCodeFromRegistryFormated2("Software GarriVik", "23.0.3.0");
+                fTMLangCodes = GetLangCodeFromVersionKey("Software GarriVik", "23.0.3.0");
             }
 
             if (string.IsNullOrEmpty(fTMLangCodes))
@@ -264,11 +264,11 @@ namespace FTM.Custom
             return fTMLangCodes;
         }
 
-        private static string GetLangCodeFromRegistryFormated2(string keyInLocalMachine, string appVersion)
+        private static string GetLangCodeFromVersionKey(string keyInLocalMachine, string appVersion)
         {
             string fTMLangCodes = string.Empty;
 
-            var fTMSubKey = string.Format(FTMCheckRunOptionsKeyFormatFormat, keyInLocalMachine, GetAppVersion(appVersion));
+            var fTMSubKey = string.Format(FTMCheckRunOptionsVersionKeyFormat, keyInLocalMachine, GetAppVersion(appVersion));
 
             try
             {
@@ -476,10 +476,10 @@ namespace FTM.Custom
             byte[] hashValue;
             byte[] message = UE.GetBytes(strPlain);
 
-            var SHhashString = new SHA512CryptoServiceProvider();
+            var sha512 = new SHA512CryptoServiceProvider();
             string hex = "";
 
-            hashValue = SHhashString.ComputeHash(message);
+            hashValue = sha512.ComputeHash(message);
             foreach (byte x in hashValue)
             {
                 hex += String.Format("{0:x2}", x);
@@ -494,10 +494,10 @@ namespace FTM.Custom
             byte[] hashValue;
             byte[] message = UE.GetBytes(strPlain);
 
-            var SHhashString = new SHA512Managed();
+            var sha512 = new SHA512Managed();
             string hex = "";
 
-            hashValue = SHhashString.ComputeHash(message);
+            hashValue = sha512.ComputeHash(message);
             foreach (byte x in hashValue)
             {
                 hex += String.Format("{0:x2}", x);
@@ -560,21 +560,21 @@ namespace FTM.Custom
             {
                 session.Log("Start fix associations");
 
-                var exePath = GetInstallPath("23.1");
+                var installPath = GetInstallPath("23.1");
 
-                if (!string.IsNullOrEmpty(exePath) && TryGetExePath(exePath, out var setupExePath))
+                if (!string.IsNullOrEmpty(installPath) && TryGetExePath(installPath, out var exePath))
                 {
-                    session.Log($"InstallPath 23.1: {exePath}");
-                    SetAssociation(setupExePath, session);
+                    session.Log($"InstallPath 23.1: {installPath}");
+                    SetAssociation(exePath, session);
                 }
                 else
                 {
-                    exePath = GetInstallPath("23.0");
+                    installPath = GetInstallPath("23.0");
 
-                    if (!string.IsNullOrEmpty(exePath) && TryGetExePath(exePath, out setupExePath))
+                    if (!string.IsNullOrEmpty(installPath) && TryGetExePath(installPath, out exePath))
                     {
-                        session.Log($"InstallPath 23.0: {exePath}");
-                        SetAssociation(setupExePath, session);
+                        session.Log($"InstallPath 23.0: {installPath}");
+                        SetAssociation(exePath, session);
                     }
                     else
                     {
@@ -601,32 +601,32 @@ namespace FTM.Custom
             FileAssociationManager.Associate(exePath, session);
         }
 
-        private static string GetInstallPath(string appVertion)
+        private static string GetInstallPath(string appVersion)
         {
-            string fTMFTMInstallPath = string.Empty;
+            string fTMInstallPath = string.Empty;
 
-            var fTMSubKey = string.Format(FTMCheckRunOptionsKeyFormatFormat, "Software GarriVik", GetAppVersion(appVertion + ".0.0"));
+            var fTMSubKey = string.Format(FTMCheckRunOptionsVersionKeyFormat, "Software GarriVik", GetAppVersion(appVersion + ".0.0"));
 
             try
             {
                 var registry = RegistryAccessHelper.CreateInstance();
                 registry.OpenSubkey(RegistryHive.LocalMachine, RegistryView.Registry32, fTMSubKey);
 
-                fTMFTMInstallPath = registry.GetKeyValue(InstallLocationKey).ToString();
+                fTMInstallPath = registry.GetKeyValue(InstallLocationKey).ToString();
 
                 registry.CloseKey();
             }
             catch
             {
-                fTMFTMInstallPath = string.Empty;
+                fTMInstallPath = string.Empty;
             }
 
-            return fTMFTMInstallPath;
+            return fTMInstallPath;
         }
 
-        private static string GetKeyFromAppVersion(string fTMSubKey, string appVersion)
+        private static string GetKeyFromAppVersion(string subKeyFormat, string appVersion)
         {
-            return string.Format(fTMSubKey, GetAppVersion(appVersion));
+            return string.Format(subKeyFormat, GetAppVersion(appVersion));
             
         }
 

@@ -123,7 +123,7 @@ namespace FTM.Custom
             Session session = null)
         {
             RegistryKey pKey = null;
-            RegistryKey pKey2 = null;
+            RegistryKey fileExtsKey = null;
 
             try
             {
@@ -135,8 +135,8 @@ namespace FTM.Custom
                 session?.Log($"Created for {keyName}");
 
                 //Delete the key instead of trying to change it
-                pKey2 = Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Explorer\FileExts\" + extension, true);
-                pKey2?.DeleteSubKey("UserChoice", false);
+                fileExtsKey = Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Explorer\FileExts\" + extension, true);
+                fileExtsKey?.DeleteSubKey("UserChoice", false);
             }
             catch
             {
@@ -147,8 +147,8 @@ namespace FTM.Custom
                 if (pKey != null)
                     pKey.Close();
 
-                if (pKey2 != null)
-                    pKey2.Close();
+                if (fileExtsKey != null)
+                    fileExtsKey.Close();
             }
 
         }
