@@ -128,7 +128,8 @@ namespace FTM.CustomActions.Tests
                 Registry.ClassesRoot.DeleteSubKeyTree(parts[1], false);
             }
             Directory.CreateDirectory(Folder);
-            File.WriteAllText(Path.Combine(Folder, "FTM.exe"), string.Empty);
+            var exe = Path.Combine(Folder, "FTM.exe");
+            File.WriteAllText(exe, string.Empty);
             using (var entry = Registry.LocalMachine.CreateSubKey(string.Format(VersionKey, version) + @"\Run Options"))
             {
                 entry.SetValue("InstallLocation", Folder);
@@ -138,7 +139,6 @@ namespace FTM.CustomActions.Tests
 
             Assert.Equal(ActionResult.Success, MsiHost.MsiHost.RunAction("FTMFixAssociations", string.Empty));
 
-            var exe = Path.Combine(Folder, "FTM.exe");
             foreach (var type in types)
             {
                 var parts = type.Split('|');
